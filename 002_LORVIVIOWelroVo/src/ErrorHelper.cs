@@ -51,7 +51,7 @@ namespace LORVIVIO.WelroVo {
                     ErrorTask _currentTask = new ErrorTask()
                     {
                         ErrorCategory = TaskErrorCategory.Error,
-                        Category      = TaskCategory.CompileTime,
+                        Category      = TaskCategory.BuildCompile,
                         Text          = message,
                         Document      = file,
                         Line          = line,
@@ -62,7 +62,7 @@ namespace LORVIVIO.WelroVo {
                     // view's state.
                     _currentTask.Navigate += (sender, e) =>
                     {
-                        Task task = sender as Task;
+                        TaskListItem task = sender as TaskListItem;
                         if (task == null)
                             throw new ArgumentException("sender");
                         OpenDocumentAndNavigateTo(task.Document, task.Line, task.Column);

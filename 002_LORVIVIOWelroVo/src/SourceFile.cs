@@ -1225,7 +1225,7 @@ namespace LORVIVIO.WelroVo
 						var structDropDownType = new Microsoft.VisualStudio.Package.DropDownMember(dec.NavigationBarText, dec.Span.TextSpan, 108, DROPDOWNFONTATTR.FONTATTR_PLAIN);
 						types.Add(structDropDownType);
 
-						if(Utils.InRange(dec.Scope.Span, position) == 0)
+						if(Utils.InRange(dec.OuterSpan, position) == 0)
 						{
 							matchedDropDownMember = structDropDownType;
 							globalInScope = false;

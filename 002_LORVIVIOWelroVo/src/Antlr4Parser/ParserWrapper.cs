@@ -36,13 +36,13 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
             return tree;
         }
 
-        public static LORVIVIO.WelroVo.Antlr4Parser.Nodes.Scope GetScopeTree(string filePath, string text)
+        public static LORVIVIO.WelroVo.Antlr4Parser.Scope GetScopeTree(string filePath, string text)
         {
             if (string.IsNullOrEmpty(text))
             {
                 // Empty text gives an empty root scope rather than null, so callers can always
                 // walk the result.
-                return new LORVIVIO.WelroVo.Antlr4Parser.Nodes.Scope(ScopeType.ROOT);
+                return new LORVIVIO.WelroVo.Antlr4Parser.Scope(ScopeType.ROOT);
             }
 
             NoCaseInputStream inputStream = new NoCaseInputStream(text);
@@ -56,7 +56,7 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
             // parser recovered.
             IParseTree tree = parser.program();
             WelroVoVisitor visitor = new WelroVoVisitor(commonTokenStream);
-            visitor.Visit(tree);
+            visitor.Visit(tree, filePath);
             return visitor.Root;
         }
 

@@ -1,0 +1,68 @@
+using System.Data.SQLite;
+using System.IO;
+using LORVIVIO.WelroVo;
+using Xunit;
+
+namespace WelroVo.Tests
+{
+    public class StorageTests
+    {
+        static long UserVersion(string file)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + file + ";Version=3;"))
+            {
+                connection.Open();
+                using (var command = new SQLiteCommand("PRAGMA user_version", connection))
+                    return (long)command.ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void DatabaseIsCreatedSavedAndLoadedAgain()
+        {
+            var dir = TestFiles.NewFolder();
+            var file = Path.Combine(dir, "Scripts.sqlite");
+
+            var db = new DatabaseMainConnection();
+            db.Open(dir, "Scripts");
+            db.Close();
+            Assert.Equal(11, UserVersion(file));
+
+            // A second open loads the saved tables instead of creating them again.
+            var again = new DatabaseMainConnection();
+            again.Open(dir, "Scripts");
+            again.Close();
+            Assert.Equal(11, UserVersion(file));
+        }
+
+        [Fact]
+        public void DatabaseOfAnotherVersionIsRebuilt()
+        {
+            var dir = TestFiles.NewFolder();
+            var file = Path.Combine(dir, "Old.sqlite");
+            using (var connection = new SQLiteConnection("Data Source=" + file + ";Version=3;"))
+            {
+                connection.Open();
+                using (var command = new SQLiteCommand("PRAGMA user_version = 7", connection))
+                    command.ExecuteNonQuery();
+            }
+
+            var db = new DatabaseMainConnection();
+            db.Open(dir, "Old");
+            db.Close();
+            Assert.Equal(11, UserVersion(file));
+        }
+
+        [Fact]
+        public void QueueKeepsOrderAndAnswersDefaultWhenEmpty()
+        {
+            var queue = new LockFreeQueue<string>();
+            Assert.Null(queue.Dequeue());
+            queue.Enqueue("a");
+            queue.Enqueue("b");
+            Assert.Equal("a", queue.Dequeue());
+            Assert.Equal("b", queue.Dequeue());
+            Assert.Null(queue.Dequeue());
+        }
+    }
+}
