@@ -362,7 +362,7 @@ namespace WelroVo.CompilerTask
                     needsRecalculation = true;
                     result = true;
                 }
-                else if (!_created.Contains(key))
+                else if (!_created.Contains(d))
                 {
                     FileInfo sourceFileInfo = new FileInfo(headerFilePath);
                     if (sourceFileInfo.LastWriteTime > original.LastWriteTime)
@@ -378,7 +378,7 @@ namespace WelroVo.CompilerTask
 
                 if (needsRecalculation)
                 {
-                    _created.Add(key);
+                    _created.Add(d);
                     HashSet<string> fileDependencies = GetDependencies(headerFilePath);
                     _dependencies[Path.GetFileName(headerFilePath)] = fileDependencies;
                     using (StreamWriter writer = new StreamWriter(d))
