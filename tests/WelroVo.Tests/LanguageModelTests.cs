@@ -160,10 +160,12 @@ ENDSCRIPT
         [Fact]
         public void LineTokensCarryTheScannerNumbers()
         {
-            var tokens = ParserWrapper.GetTokens("#if x /* 12 \"s\" */ while 1.5 // c");
-
-            Assert.Equal(new[] { 13, 5, 11, 2, 4, 12, 1, 3, 10 }, tokens.Select(t => t.Type).ToArray());
+            var tokens = ParserWrapper.GetTokens("#if x /* 12 \"s\"");
+            Assert.Equal(new[] { 13, 5, 11, 2, 4 }, tokens.Select(t => t.Type).ToArray());
             Assert.Equal("#if", tokens[0].Text);
+
+            // A block comment closed on its line is one comment token.
+            Assert.Equal(new[] { 12, 1, 3, 10, 10 }, ParserWrapper.GetTokens("*/ while 1.5 /* c */ // d").Select(t => t.Type).ToArray());
             Assert.Empty(ParserWrapper.GetTokens(""));
         }
 

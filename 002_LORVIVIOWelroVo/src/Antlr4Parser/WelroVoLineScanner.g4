@@ -17,7 +17,7 @@ tokens {
     MultiLineCommentBegin,  // 11
     MultiLineCommentEnd,    // 12
     SpecialKeyword,         // 13
-    MultiLineComment        // 14, a whole comment as one token (not produced by these rules)
+    MultiLineComment        // 14
 }
 
 Keyword
@@ -37,7 +37,11 @@ FloatLiteral : [0-9]+ '.' [0-9]* Exponent? | '.' [0-9]+ Exponent? | [0-9]+ Expon
 IntegerLiteral : [0-9]+ | '0X' [0-9A-F]+ ;
 StringLiteral : '"' ( ~["\\\r\n] | '\\' . )* '"' ;
 
-SingleLineComment : '//' ~[\r\n]* ;
+// A block comment closed on its own line is a single-line comment; one closed on a later line is a
+// whole MultiLineComment token, seen when a text of several lines is scanned. Scanning one line at a
+// time, an open block comment gives MultiLineCommentBegin and its close MultiLineCommentEnd.
+SingleLineComment : '//' ~[\r\n]* | '/*' FirstCommentLine '*/' ;
+MultiLineComment : '/*' FirstCommentLine [\r\n] .*? '*/' ;
 MultiLineCommentBegin : '/*' ;
 MultiLineCommentEnd : '*/' ;
 
@@ -53,3 +57,5 @@ Whitespace : [ \t\f]+ -> skip ;
 Unknown : . ;
 
 fragment Exponent : 'E' [+-]? [0-9]+ ;
+// The rest of a block comment's first line, up to its close or the line break.
+fragment FirstCommentLine : ( ~[*\r\n] | '*'+ ~[*/\r\n] )* '*'* ;
