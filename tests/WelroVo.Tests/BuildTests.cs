@@ -19,7 +19,10 @@ namespace WelroVo.Tests
         {
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             Write("scripts.scproj", $@"<Project DefaultTargets=""Build"">
-  <PropertyGroup Condition=""'$(Configuration)' == 'Debug' Or '$(Configuration)' == ''"">
+  <PropertyGroup>
+    <Configuration Condition=""'$(Configuration)' == ''"">Debug</Configuration>
+  </PropertyGroup>
+  <PropertyGroup Condition=""'$(Configuration)' == 'Debug'"">
     <CompilerExecutable>{Path.Combine(bin, "welrovoc")}</CompilerExecutable>
     <OutputPath>bin/</OutputPath>
     <IncludeDirectories>include</IncludeDirectories>

@@ -60,8 +60,8 @@ ENDSCRIPT
             var sourcePath = Path.Combine(dir, "main_" + Guid.NewGuid().ToString("N") + ".sc");
             File.WriteAllText(headerPath, headerText);
             File.WriteAllText(sourcePath, string.Format(sourceText, headerName));
-            var header = Project.Instance.AddSourceFile(headerPath);
-            var source = Project.Instance.AddSourceFile(sourcePath);
+            var header = LORVIVIO.WelroVo.Project.Instance.AddSourceFile(headerPath);
+            var source = LORVIVIO.WelroVo.Project.Instance.AddSourceFile(sourcePath);
             header.Parse();
             source.Parse();
             return (header, source);
