@@ -7,14 +7,19 @@ namespace WelroVo.Tests
 {
     public class StorageTests
     {
-        static long UserVersion(string file)
+        static object Execute(string file, string sql)
         {
             using (var connection = new SQLiteConnection("Data Source=" + file + ";Version=3;"))
             {
                 connection.Open();
-                using (var command = new SQLiteCommand("PRAGMA user_version", connection))
-                    return (long)command.ExecuteScalar();
+                using (var command = new SQLiteCommand(sql, connection))
+                    return command.ExecuteScalar();
             }
+        }
+
+        static long UserVersion(string file)
+        {
+            return (long)Execute(file, "PRAGMA user_version");
         }
 
         [Fact]
@@ -28,11 +33,13 @@ namespace WelroVo.Tests
             db.Close();
             Assert.Equal(11, UserVersion(file));
 
-            // A second open loads the saved tables instead of creating them again.
+            // A second open loads the saved tables, rows included, instead of creating them again.
+            Execute(file, "INSERT INTO metaData DEFAULT VALUES");
             var again = new DatabaseMainConnection();
             again.Open(dir, "Scripts");
             again.Close();
             Assert.Equal(11, UserVersion(file));
+            Assert.Equal(1L, Execute(file, "SELECT COUNT(*) FROM metaData"));
         }
 
         [Fact]
@@ -40,12 +47,7 @@ namespace WelroVo.Tests
         {
             var dir = TestFiles.NewFolder();
             var file = Path.Combine(dir, "Old.sqlite");
-            using (var connection = new SQLiteConnection("Data Source=" + file + ";Version=3;"))
-            {
-                connection.Open();
-                using (var command = new SQLiteCommand("PRAGMA user_version = 7", connection))
-                    command.ExecuteNonQuery();
-            }
+            Execute(file, "PRAGMA user_version = 7");
 
             var db = new DatabaseMainConnection();
             db.Open(dir, "Old");
