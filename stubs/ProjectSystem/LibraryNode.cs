@@ -24,12 +24,9 @@ namespace Microsoft.VisualStudio.Project
         public LibraryNode(string name, LibraryNodeTypes type)
         {
             Name = name;
-            NodeType = type;
         }
 
         public string Name { get; }
-        public LibraryNodeTypes NodeType { get; }
-        public IList<LibraryNode> Children => _children;
 
         public VSTREEDISPLAYDATA DisplayData
         {
