@@ -10,7 +10,8 @@ namespace WelroVo.Project
 {
     /// <summary>
     /// The package: it creates and registers the WelroVo language service (for .sc and .sch), the
-    /// two project property pages and the object library that shows Find All References results.
+    /// project factory of .scproj files, whose nodes list the two project property pages, those
+    /// pages and the object library that shows Find All References results.
     /// </summary>
     [PackageRegistration(UseManagedResourcesOnly = true)]
     [Guid(GuidList.guidWelroVoProjectPkgString)]
@@ -20,6 +21,7 @@ namespace WelroVo.Project
         ShowDropDownOptions = true, RequestStockColors = false, EnableCommenting = true, CodeSense = true, MatchBraces = true)]
     [ProvideLanguageExtension(typeof(WelroVoLibraryManager), ".sc")]
     [ProvideLanguageExtension(typeof(WelroVoLibraryManager), ".sch")]
+    [ProvideProjectFactory(typeof(WelroVoProjectFactory), "WelroVo", "WelroVo Project Files (*.scproj);*.scproj", "scproj", "scproj", null)]
     [ProvideObject(typeof(WelroVoBuildPropertyPage))]
     [ProvideObject(typeof(BuildEventPropertyPage))]
     public sealed class WelroVoProjectPackage : Package
@@ -34,7 +36,9 @@ namespace WelroVo.Project
             var library = new WelroVoLibrary();
             _languageService = new WelroVoLibraryManager(library);
             _languageService.SetSite(this);
+            _languageService.AdviseSolutionEvents();
             ((IServiceContainer)this).AddService(typeof(WelroVoLibraryManager), _languageService, true);
+            RegisterProjectFactory(new WelroVoProjectFactory(this));
 
             var objectManager = GetService(typeof(SVsObjectManager)) as IVsObjectManager2;
             if (objectManager != null)

@@ -2,20 +2,26 @@
 //   EditorHost <script.sc|.sch>           adds the script project's files to the project model as the
 //                                         language service does, then prints the script's coloured
 //                                         tokens, outlining regions, navigation bar and quick info.
-//   EditorHost --properties <project>     shows the project's Build property page with an Apply button.
+//   EditorHost --properties <project>     opens the project through the package's project factory and
+//                                         shows the configuration pages its node lists, one tab each,
+//                                         with one Apply button.
 using System;
 using System.Collections;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using LORVIVIO.WelroVo;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Package;
 using Microsoft.VisualStudio.Project;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Tagging;
 using Microsoft.VisualStudio.TextManager.Interop;
@@ -31,7 +37,7 @@ namespace WelroVo.Examples
         static int Main(string[] args)
         {
             if (args.Length == 2 && args[0] == "--properties")
-                return ShowBuildPage(Path.GetFullPath(args[1]));
+                return ShowPropertyPages(Path.GetFullPath(args[1]));
             if (args.Length == 1)
                 return ShowScript(Path.GetFullPath(args[0]));
             Console.WriteLine("usage: EditorHost <script> | EditorHost --properties <project>");
@@ -130,20 +136,41 @@ namespace WelroVo.Examples
         }
 
         /// <summary>
-        /// The IDE's project properties frame: the page in a property grid, with Apply.
+        /// The IDE's project properties frame: it opens the project through the registered factory,
+        /// asks the node for its configuration pages, creates each page from the classes the package
+        /// registers, shows it on its own tab bound to the project's configuration, and applies them all.
         /// </summary>
-        static int ShowBuildPage(string projectFile)
+        static int ShowPropertyPages(string projectFile)
         {
+            IVsProjectFactory factory = new WelroVoProjectFactory(new WelroVoProjectPackage());
+            var iid = VSConstants.IID_IUnknown;
+            IntPtr unknown;
+            int canceled;
+            ErrorHandler.ThrowOnFailure(factory.CreateProject(projectFile, Path.GetDirectoryName(projectFile), Path.GetFileNameWithoutExtension(projectFile), (uint)__VSCREATEPROJFLAGS.CPF_OPENFILE, ref iid, out unknown, out canceled));
+            var node = (IVsHierarchy)Marshal.GetObjectForIUnknown(unknown);
+            object clsids;
+            ErrorHandler.ThrowOnFailure(node.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID2.VSHPROPID_CfgPropertyPagesCLSIDList, out clsids));
+
             var configuration = XDocument.Load(projectFile).Descendants().Where(e => e.Name.LocalName == "Configuration").Select(e => e.Value).FirstOrDefault() ?? "Debug";
-            var page = new WelroVoBuildPropertyPage();
-            var form = new Form { Text = string.Format("{0} - {1} ({2})", Path.GetFileName(projectFile), page.Name, configuration), Width = 640, Height = 560 };
-            var host = new Panel { Dock = DockStyle.Fill };
+            var registered = typeof(WelroVoProjectPackage).GetCustomAttributes(typeof(ProvideObjectAttribute), false).Cast<ProvideObjectAttribute>().Select(a => a.ObjectType).ToList();
+            var form = new Form { Text = string.Format("{0} ({1})", Path.GetFileName(projectFile), configuration), Width = 640, Height = 560 };
+            var tabs = new TabControl { Dock = DockStyle.Fill };
             var apply = new Button { Text = "Apply", Dock = DockStyle.Bottom };
-            form.Controls.Add(host);
+            form.Controls.Add(tabs);
             form.Controls.Add(apply);
-            ((IPropertyPage)page).SetObjects(1, new object[] { new ProjectConfig(projectFile, configuration) });
-            ((IPropertyPage)page).Activate(host.Handle, new RECT[1], 0);
-            apply.Click += (sender, e) => ((IPropertyPage)page).Apply();
+            var pages = new System.Collections.Generic.List<IPropertyPage>();
+            foreach (var clsid in ((string)clsids).Split(';').Select(id => new Guid(id)))
+            {
+                var page = (IPropertyPage)Activator.CreateInstance(registered.Single(type => type.GUID == clsid));
+                page.SetObjects(1, new object[] { new ProjectConfig(projectFile, configuration) });
+                var info = new PROPPAGEINFO[1];
+                page.GetPageInfo(info);
+                var tab = new TabPage(info[0].pszTitle);
+                tabs.TabPages.Add(tab);
+                form.Load += (sender, e) => page.Activate(tab.Handle, new RECT[1], 0);
+                pages.Add(page);
+            }
+            apply.Click += (sender, e) => pages.ForEach(page => page.Apply());
             Application.Run(form);
             return 0;
         }

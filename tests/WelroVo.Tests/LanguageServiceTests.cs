@@ -1,9 +1,13 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using LORVIVIO.WelroVo;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Package;
 using Microsoft.VisualStudio.Project;
+using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using WelroVo.Project;
 using WelroVo.Project.Library;
@@ -121,6 +125,20 @@ namespace WelroVo.Tests
             methods.GetParameterInfo(0, 0, out name, out display, out description);
             Assert.Equal("INT ms", display);
             Assert.Equal(0, scope.GetMethods(0, 0, "wait").GetCount());
+        }
+
+        [Fact]
+        public void ProjectNodeOfTheFactoryListsBothPages()
+        {
+            IVsProjectFactory factory = new WelroVoProjectFactory(new WelroVoProjectPackage());
+            var iid = VSConstants.IID_IUnknown;
+            IntPtr unknown;
+            int canceled;
+            factory.CreateProject(new ScriptProject().ProjectFile, null, null, 0, ref iid, out unknown, out canceled);
+            object pages;
+            ((IVsHierarchy)Marshal.GetObjectForIUnknown(unknown)).GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID2.VSHPROPID_CfgPropertyPagesCLSIDList, out pages);
+
+            Assert.Equal(new[] { typeof(WelroVoBuildPropertyPage).GUID, typeof(BuildEventPropertyPage).GUID }, ((string)pages).Split(';').Select(id => new Guid(id)));
         }
 
         static T Bind<T>(T page, ScriptProject project) where T : SettingsPage

@@ -14,8 +14,8 @@ namespace WelroVo.Project.Library
     /// <summary>
     /// The WelroVo language service. It hands the editor the scanner, colorizer, source, navigation
     /// bars and view filter of this package, answers parse requests from the project model, and
-    /// keeps that model fed with the script files of the open projects, each project with its
-    /// intellisense database.
+    /// keeps that model fed with the script files of the open projects, with one intellisense
+    /// database for the solution.
     /// </summary>
     [Guid(GuidList.guidWelroVoLanguageString)]
     class WelroVoLibraryManager : LanguageService, IVsSolutionEvents
@@ -23,7 +23,8 @@ namespace WelroVo.Project.Library
         public const string LanguageName = "WelroVo";
 
         private readonly WelroVoLibrary _library;
-        private readonly Dictionary<IVsHierarchy, ProjectState> _projects = new Dictionary<IVsHierarchy, ProjectState>();
+        private readonly Dictionary<IVsHierarchy, List<string>> _projects = new Dictionary<IVsHierarchy, List<string>>();
+        private DatabaseMainConnection _database;
         private LanguagePreferences _preferences;
         private uint _solutionEventsCookie;
 
@@ -42,12 +43,6 @@ namespace WelroVo.Project.Library
             new ColorableItem("WelroVo - Preprocessor Keyword", "WelroVo - Preprocessor Keyword", COLORINDEX.CI_DARKGRAY, COLORINDEX.CI_USERTEXT_BK, Color.Empty, Color.Empty, FONTFLAGS.FF_DEFAULT),
         };
 
-        private class ProjectState
-        {
-            public DatabaseMainConnection Database;
-            public List<string> Files = new List<string>();
-        }
-
         public WelroVoLibraryManager(WelroVoLibrary library)
         {
             _library = library;
@@ -57,12 +52,25 @@ namespace WelroVo.Project.Library
 
         public LORVIVIO.WelroVo.Project Project => LORVIVIO.WelroVo.Project.Instance;
 
-        public override void Initialize()
+        /// <summary>
+        /// Subscribes to the solution's events and feeds the projects that are already open. The
+        /// package calls it once, when it sites the service.
+        /// </summary>
+        public void AdviseSolutionEvents()
         {
-            base.Initialize();
             var solution = GetService(typeof(SVsSolution)) as IVsSolution;
-            if (solution != null)
-                solution.AdviseSolutionEvents(this, out _solutionEventsCookie);
+            if (solution == null)
+                return;
+            solution.AdviseSolutionEvents(this, out _solutionEventsCookie);
+
+            IEnumHierarchies projects;
+            var anyType = Guid.Empty;
+            if (ErrorHandler.Failed(solution.GetProjectEnum((uint)__VSENUMPROJFLAGS.EPF_LOADEDINSOLUTION, ref anyType, out projects)))
+                return;
+            var project = new IVsHierarchy[1];
+            uint fetched;
+            while (projects.Next(1, project, out fetched) == VSConstants.S_OK && fetched == 1)
+                OnAfterOpenProject(project[0], 0);
         }
 
         public override void Dispose()
@@ -70,8 +78,7 @@ namespace WelroVo.Project.Library
             var solution = GetService(typeof(SVsSolution)) as IVsSolution;
             if (solution != null && _solutionEventsCookie != 0)
                 solution.UnadviseSolutionEvents(_solutionEventsCookie);
-            foreach (var state in _projects.Values)
-                state.Database.Close();
+            CloseDatabase();
             _projects.Clear();
             base.Dispose();
         }
@@ -249,19 +256,22 @@ namespace WelroVo.Project.Library
 
         public int OnAfterOpenProject(IVsHierarchy pHierarchy, int fAdded)
         {
-            var state = new ProjectState();
-            AddProjectFiles(pHierarchy, VSConstants.VSITEMID_ROOT, state);
-            if (state.Files.Count == 0)
+            var files = new List<string>();
+            AddProjectFiles(pHierarchy, VSConstants.VSITEMID_ROOT, files);
+            if (files.Count == 0)
                 return VSConstants.S_OK;
 
-            object name, dir;
-            pHierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_Name, out name);
-            pHierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ProjectDir, out dir);
-            state.Database = new DatabaseMainConnection();
-            state.Database.Open((string)dir, (string)name);
-            _projects[pHierarchy] = state;
+            if (_database == null)
+            {
+                object name, dir;
+                pHierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_Name, out name);
+                pHierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ProjectDir, out dir);
+                _database = new DatabaseMainConnection();
+                _database.Open((string)dir, (string)name);
+            }
+            _projects[pHierarchy] = files;
 
-            foreach (var filePath in state.Files)
+            foreach (var filePath in files)
             {
                 SourceFile file;
                 if (Project.GetSourceFileFromFilePath(filePath, out file) && !file.Initialized)
@@ -280,36 +290,42 @@ namespace WelroVo.Project.Library
 
         public int OnBeforeCloseProject(IVsHierarchy pHierarchy, int fRemoved)
         {
-            ProjectState state;
-            if (_projects.TryGetValue(pHierarchy, out state))
+            List<string> files;
+            if (_projects.TryGetValue(pHierarchy, out files))
             {
                 _projects.Remove(pHierarchy);
-                state.Database.Close();
-                foreach (var filePath in state.Files)
+                foreach (var filePath in files)
                     Project.RemoveSourceFile(filePath);
             }
             return VSConstants.S_OK;
         }
 
-        private void AddProjectFiles(IVsHierarchy hierarchy, uint itemId, ProjectState state)
+        private void CloseDatabase()
+        {
+            if (_database != null)
+                _database.Close();
+            _database = null;
+        }
+
+        private void AddProjectFiles(IVsHierarchy hierarchy, uint itemId, List<string> files)
         {
             string path;
             if (ErrorHandler.Succeeded(hierarchy.GetCanonicalName(itemId, out path)) && LORVIVIO.WelroVo.Project.IsScriptFile(path))
-                OnFileAdded(state, new HierarchyEventArgs(itemId, path));
+                OnFileAdded(files, new HierarchyEventArgs(itemId, path));
 
             object child;
             hierarchy.GetProperty(itemId, (int)__VSHPROPID.VSHPROPID_FirstChild, out child);
             for (uint childId = ToItemId(child); childId != VSConstants.VSITEMID_NIL; childId = ToItemId(child))
             {
-                AddProjectFiles(hierarchy, childId, state);
+                AddProjectFiles(hierarchy, childId, files);
                 hierarchy.GetProperty(childId, (int)__VSHPROPID.VSHPROPID_NextSibling, out child);
             }
         }
 
-        private void OnFileAdded(ProjectState state, HierarchyEventArgs args)
+        private void OnFileAdded(List<string> files, HierarchyEventArgs args)
         {
             Project.AddSourceFile(args.Name);
-            state.Files.Add(args.Name);
+            files.Add(args.Name);
         }
 
         private static uint ToItemId(object value)
@@ -328,7 +344,12 @@ namespace WelroVo.Project.Library
         public int OnAfterOpenSolution(object pUnkReserved, int fNewSolution) => VSConstants.S_OK;
         public int OnQueryCloseSolution(object pUnkReserved, ref int pfCancel) => VSConstants.S_OK;
         public int OnBeforeCloseSolution(object pUnkReserved) => VSConstants.S_OK;
-        public int OnAfterCloseSolution(object pUnkReserved) => VSConstants.S_OK;
+
+        public int OnAfterCloseSolution(object pUnkReserved)
+        {
+            CloseDatabase();
+            return VSConstants.S_OK;
+        }
 
         #endregion
     }
