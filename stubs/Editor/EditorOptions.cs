@@ -1,5 +1,6 @@
 // Stand-in for the editor's options service (the IDE exports the real one): per buffer options
-// holding the tab size, with the OptionChanged event. Other members throw NotSupportedException.
+// holding the tab size. Nothing here changes an option, so OptionChanged never fires. Other members
+// throw NotSupportedException.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -11,14 +12,14 @@ namespace WelroVo.EditorStandIn
     [Export(typeof(IEditorOptionsFactoryService))]
     public class EditorOptionsFactory : IEditorOptionsFactoryService
     {
-        public IEditorOptions GlobalOptions { get; } = new EditorOptions();
+        public IEditorOptions GlobalOptions => throw new NotSupportedException();
 
         public IEditorOptions GetOptions(IPropertyOwner scope)
         {
             return scope.Properties.GetOrCreateSingletonProperty(() => new EditorOptions());
         }
 
-        public IEditorOptions CreateOptions() => new EditorOptions();
+        public IEditorOptions CreateOptions() => throw new NotSupportedException();
     }
 
     public class EditorOptions : IEditorOptions
@@ -28,7 +29,7 @@ namespace WelroVo.EditorStandIn
             { DefaultOptions.TabSizeOptionId.Name, 4 },
         };
 
-        public event EventHandler<EditorOptionChangedEventArgs> OptionChanged;
+        public event EventHandler<EditorOptionChangedEventArgs> OptionChanged { add { } remove { } }
 
         public T GetOptionValue<T>(EditorOptionKey<T> key) => (T)GetOptionValue(key.Name);
         public T GetOptionValue<T>(string optionId) => (T)GetOptionValue(optionId);
@@ -41,20 +42,14 @@ namespace WelroVo.EditorStandIn
             return value;
         }
 
-        public void SetOptionValue<T>(EditorOptionKey<T> key, T value) => SetOptionValue(key.Name, value);
-
-        public void SetOptionValue(string optionId, object value)
-        {
-            _values[optionId] = value;
-            OptionChanged?.Invoke(this, new EditorOptionChangedEventArgs(optionId));
-        }
-
-        public bool IsOptionDefined(string optionId, bool localScopeOnly) => _values.ContainsKey(optionId);
-        public bool IsOptionDefined<T>(EditorOptionKey<T> key, bool localScopeOnly) => _values.ContainsKey(key.Name);
-        public bool ClearOptionValue(string optionId) => _values.Remove(optionId);
-        public bool ClearOptionValue<T>(EditorOptionKey<T> key) => _values.Remove(key.Name);
+        public void SetOptionValue<T>(EditorOptionKey<T> key, T value) => throw new NotSupportedException();
+        public void SetOptionValue(string optionId, object value) => throw new NotSupportedException();
+        public bool IsOptionDefined(string optionId, bool localScopeOnly) => throw new NotSupportedException();
+        public bool IsOptionDefined<T>(EditorOptionKey<T> key, bool localScopeOnly) => throw new NotSupportedException();
+        public bool ClearOptionValue(string optionId) => throw new NotSupportedException();
+        public bool ClearOptionValue<T>(EditorOptionKey<T> key) => throw new NotSupportedException();
         public IEnumerable<EditorOptionDefinition> SupportedOptions => throw new NotSupportedException();
-        public IEditorOptions GlobalOptions => this;
-        public IEditorOptions Parent { get => null; set => throw new NotSupportedException(); }
+        public IEditorOptions GlobalOptions => throw new NotSupportedException();
+        public IEditorOptions Parent { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
     }
 }

@@ -22,7 +22,7 @@ namespace WelroVo.EditorStandIn
         public event EventHandler<TextContentChangedEventArgs> Changed;
 
         public IContentType ContentType => throw new NotSupportedException();
-        public bool EditInProgress => false;
+        public bool EditInProgress => throw new NotSupportedException();
         public event EventHandler<SnapshotSpanEventArgs> ReadOnlyRegionsChanged { add { } remove { } }
         public event EventHandler<TextContentChangedEventArgs> ChangedLowPriority { add { } remove { } }
         public event EventHandler<TextContentChangedEventArgs> ChangedHighPriority { add { } remove { } }
@@ -30,18 +30,18 @@ namespace WelroVo.EditorStandIn
         public event EventHandler PostChanged { add { } remove { } }
         public event EventHandler<ContentTypeChangedEventArgs> ContentTypeChanged { add { } remove { } }
         public void ChangeContentType(IContentType newContentType, object editTag) => throw new NotSupportedException();
-        public bool CheckEditAccess() => false;
-        public void TakeThreadOwnership() { }
+        public bool CheckEditAccess() => throw new NotSupportedException();
+        public void TakeThreadOwnership() => throw new NotSupportedException();
         public ITextEdit CreateEdit(EditOptions options, int? reiteratedVersionNumber, object editTag) => throw new NotSupportedException();
         public ITextEdit CreateEdit() => throw new NotSupportedException();
         public IReadOnlyRegionEdit CreateReadOnlyRegionEdit() => throw new NotSupportedException();
         public ITextSnapshot Insert(int position, string text) => throw new NotSupportedException();
         public ITextSnapshot Delete(Span deleteSpan) => throw new NotSupportedException();
         public ITextSnapshot Replace(Span replaceSpan, string replaceWith) => throw new NotSupportedException();
-        public bool IsReadOnly(int position) => true;
-        public bool IsReadOnly(int position, bool isEdit) => true;
-        public bool IsReadOnly(Span span) => true;
-        public bool IsReadOnly(Span span, bool isEdit) => true;
+        public bool IsReadOnly(int position) => throw new NotSupportedException();
+        public bool IsReadOnly(int position, bool isEdit) => throw new NotSupportedException();
+        public bool IsReadOnly(Span span) => throw new NotSupportedException();
+        public bool IsReadOnly(Span span, bool isEdit) => throw new NotSupportedException();
         public NormalizedSpanCollection GetReadOnlyExtents(Span span) => throw new NotSupportedException();
     }
 
@@ -60,26 +60,19 @@ namespace WelroVo.EditorStandIn
                 int breakLength = text[i] == '\r' && i + 1 < text.Length && text[i + 1] == '\n' ? 2 : (text[i] == '\r' || text[i] == '\n' ? 1 : 0);
                 if (breakLength > 0)
                 {
-                    _lines.Add(new TextSnapshotLine(this, _lines.Count, start, i - start, breakLength));
+                    _lines.Add(new TextSnapshotLine(this, _lines.Count, start, i - start));
                     i += breakLength - 1;
                     start = i + 1;
                 }
             }
-            _lines.Add(new TextSnapshotLine(this, _lines.Count, start, text.Length - start, 0));
+            _lines.Add(new TextSnapshotLine(this, _lines.Count, start, text.Length - start));
         }
 
         public ITextBuffer TextBuffer { get; }
         public int Length => _text.Length;
-        public int LineCount => _lines.Count;
-        public IEnumerable<ITextSnapshotLine> Lines => _lines;
-        public char this[int position] => _text[position];
         public string GetText(Span span) => _text.Substring(span.Start, span.Length);
         public string GetText(int startIndex, int length) => _text.Substring(startIndex, length);
         public string GetText() => _text;
-        public char[] ToCharArray(int startIndex, int length) => _text.ToCharArray(startIndex, length);
-        public void CopyTo(int sourceIndex, char[] destination, int destinationIndex, int count) => _text.CopyTo(sourceIndex, destination, destinationIndex, count);
-
-        public ITextSnapshotLine GetLineFromLineNumber(int lineNumber) => _lines[lineNumber];
         public ITextSnapshotLine GetLineFromPosition(int position) => _lines[GetLineNumberFromPosition(position)];
 
         public int GetLineNumberFromPosition(int position)
@@ -92,6 +85,12 @@ namespace WelroVo.EditorStandIn
             return line;
         }
 
+        public int LineCount => throw new NotSupportedException();
+        public IEnumerable<ITextSnapshotLine> Lines => throw new NotSupportedException();
+        public char this[int position] => throw new NotSupportedException();
+        public char[] ToCharArray(int startIndex, int length) => throw new NotSupportedException();
+        public void CopyTo(int sourceIndex, char[] destination, int destinationIndex, int count) => throw new NotSupportedException();
+        public ITextSnapshotLine GetLineFromLineNumber(int lineNumber) => throw new NotSupportedException();
         public IContentType ContentType => throw new NotSupportedException();
         public ITextVersion Version => throw new NotSupportedException();
         public ITrackingPoint CreateTrackingPoint(int position, PointTrackingMode trackingMode) => throw new NotSupportedException();
@@ -100,35 +99,34 @@ namespace WelroVo.EditorStandIn
         public ITrackingSpan CreateTrackingSpan(Span span, SpanTrackingMode trackingMode, TrackingFidelityMode trackingFidelity) => throw new NotSupportedException();
         public ITrackingSpan CreateTrackingSpan(int start, int length, SpanTrackingMode trackingMode) => throw new NotSupportedException();
         public ITrackingSpan CreateTrackingSpan(int start, int length, SpanTrackingMode trackingMode, TrackingFidelityMode trackingFidelity) => throw new NotSupportedException();
-        public void Write(TextWriter writer, Span span) => writer.Write(GetText(span));
-        public void Write(TextWriter writer) => writer.Write(_text);
+        public void Write(TextWriter writer, Span span) => throw new NotSupportedException();
+        public void Write(TextWriter writer) => throw new NotSupportedException();
     }
 
     public class TextSnapshotLine : ITextSnapshotLine
     {
         private readonly int _start;
 
-        public TextSnapshotLine(ITextSnapshot snapshot, int lineNumber, int start, int length, int lineBreakLength)
+        public TextSnapshotLine(ITextSnapshot snapshot, int lineNumber, int start, int length)
         {
             Snapshot = snapshot;
             LineNumber = lineNumber;
             _start = start;
             Length = length;
-            LineBreakLength = lineBreakLength;
         }
 
         public ITextSnapshot Snapshot { get; }
         public int LineNumber { get; }
         public int Length { get; }
-        public int LineBreakLength { get; }
-        public int LengthIncludingLineBreak => Length + LineBreakLength;
         public SnapshotPoint Start => new SnapshotPoint(Snapshot, _start);
-        public SnapshotPoint End => new SnapshotPoint(Snapshot, _start + Length);
-        public SnapshotPoint EndIncludingLineBreak => new SnapshotPoint(Snapshot, _start + LengthIncludingLineBreak);
-        public SnapshotSpan Extent => new SnapshotSpan(Snapshot, _start, Length);
-        public SnapshotSpan ExtentIncludingLineBreak => new SnapshotSpan(Snapshot, _start, LengthIncludingLineBreak);
         public string GetText() => Snapshot.GetText(_start, Length);
-        public string GetTextIncludingLineBreak() => Snapshot.GetText(_start, LengthIncludingLineBreak);
-        public string GetLineBreakText() => Snapshot.GetText(_start + Length, LineBreakLength);
+        public int LineBreakLength => throw new NotSupportedException();
+        public int LengthIncludingLineBreak => throw new NotSupportedException();
+        public SnapshotPoint End => throw new NotSupportedException();
+        public SnapshotPoint EndIncludingLineBreak => throw new NotSupportedException();
+        public SnapshotSpan Extent => throw new NotSupportedException();
+        public SnapshotSpan ExtentIncludingLineBreak => throw new NotSupportedException();
+        public string GetTextIncludingLineBreak() => throw new NotSupportedException();
+        public string GetLineBreakText() => throw new NotSupportedException();
     }
 }

@@ -18,15 +18,14 @@ namespace Microsoft.VisualStudio.Project
         public string ConfigName { get; }
 
         /// <summary>
-        /// The value of the property in the group of this configuration, else in an unconditioned
-        /// group; null when the project does not set it.
+        /// The value MSBuild uses: the last definition in document order among the unconditioned
+        /// groups and the groups of this configuration; null when the project does not set it.
         /// </summary>
         public string GetConfigurationProperty(string propertyName)
         {
             var project = XDocument.Load(ProjectFile);
             var ns = project.Root.Name.Namespace;
-            var groups = project.Root.Elements(ns + "PropertyGroup");
-            var property = groups.Where(IsConfigGroup).Concat(groups.Where(g => g.Attribute("Condition") == null))
+            var property = project.Root.Elements(ns + "PropertyGroup").Where(g => g.Attribute("Condition") == null || IsConfigGroup(g))
                 .Select(g => g.Element(ns + propertyName)).LastOrDefault(p => p != null);
             return property == null ? null : property.Value;
         }

@@ -1,6 +1,6 @@
 // Stand-in for the WelroVo script compiler, which no registry serves. It takes the command line the
 // build tasks give it ("<source>" [flags] -output "<file>.sco" [rem pairs]), checks the source with
-// the project's own lexer and parser, prints each syntax error in the compiler's form
+// the project's own lexer and parser, prints each lexer and syntax error in the compiler's form
 // "Error: <source>(<line>) : <message>" and exits 1; otherwise it writes the parse tree to the
 // output file and exits 0. Other flags are accepted and ignored.
 using System;
@@ -33,9 +33,10 @@ namespace WelroVo.CompilerStub
             }
 
             var lexer = new WelroVoLexer(new NoCaseInputStream(File.ReadAllText(source)));
-            lexer.RemoveErrorListeners();
-            var parser = new WelroVoParser(new CommonTokenStream(lexer));
             var errors = new ErrorListener();
+            lexer.RemoveErrorListeners();
+            lexer.AddErrorListener(new LexerErrorListener(errors));
+            var parser = new WelroVoParser(new CommonTokenStream(lexer));
             parser.RemoveErrorListeners();
             parser.AddErrorListener(errors);
             var tree = parser.program();
@@ -52,6 +53,25 @@ namespace WelroVo.CompilerStub
             File.WriteAllText(output, tree.ToStringTree(parser));
             Console.WriteLine("Compiled {0}", Path.GetFileName(source));
             return 0;
+        }
+    }
+
+    /// <summary>
+    /// Adds the lexer's errors (characters no token matches) to the parser's, in the order the
+    /// parser reads the tokens.
+    /// </summary>
+    sealed class LexerErrorListener : IAntlrErrorListener<int>
+    {
+        private readonly ErrorListener _errors;
+
+        public LexerErrorListener(ErrorListener errors)
+        {
+            _errors = errors;
+        }
+
+        public void SyntaxError(IRecognizer recognizer, int offendingSymbol, int line, int charPositionInLine, string msg, RecognitionException e)
+        {
+            _errors.Errors.Add(new ErrorListener.Error { Message = msg, Line = line - 1, Col = charPositionInLine });
         }
     }
 }

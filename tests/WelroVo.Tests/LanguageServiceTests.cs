@@ -152,6 +152,8 @@ namespace WelroVo.Tests
         {
             var project = new ScriptProject();
             project.Write("src/main.sc", "SCRIPT\nENDSCRIPT\n");
+            // An unconditioned value before the configuration's group: MSBuild takes the later one.
+            project.Write("scripts.scproj", File.ReadAllText(project.ProjectFile).Replace("</Configuration>", "</Configuration><OutputPath>other/</OutputPath>"));
 
             var page = Bind(new WelroVoBuildPropertyPage(), project);
             Assert.Equal("bin/", page.OutputPath);
