@@ -26,8 +26,8 @@ namespace Microsoft.VisualStudio.Project
 
         public int SetSite(OLE.Interop.IServiceProvider psp) => VSConstants.E_NOTIMPL;
         public int GetSite(out OLE.Interop.IServiceProvider ppSP) { ppSP = null; return VSConstants.E_NOTIMPL; }
-        public int QueryClose(out int pfCanClose) { pfCanClose = 1; return VSConstants.S_OK; }
-        public int Close() => VSConstants.S_OK;
+        public int QueryClose(out int pfCanClose) { pfCanClose = 0; return VSConstants.E_NOTIMPL; }
+        public int Close() => VSConstants.E_NOTIMPL;
         public int GetGuidProperty(uint itemid, int propid, out Guid pguid) { pguid = Guid.Empty; return VSConstants.E_NOTIMPL; }
         public int SetGuidProperty(uint itemid, int propid, ref Guid rguid) => VSConstants.E_NOTIMPL;
         public int SetProperty(uint itemid, int propid, object var) => VSConstants.E_NOTIMPL;
