@@ -98,6 +98,7 @@ namespace WelroVo.CompilerTask
             {
                 _successful = false;
             }
+            process.Dispose();
 
             _completed = true;
         }

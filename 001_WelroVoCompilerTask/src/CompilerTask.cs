@@ -309,8 +309,8 @@ namespace WelroVo.CompilerTask
             string outputScoFile = Path.Combine(this.ProjectPath, this.OutputPath, Path.GetFileName(buildFile));
             outputScoFile = Path.ChangeExtension(outputScoFile, ".sco");
             
-            // Example result: "src\a.sc" -include defs.sch -output "C:\p\bin\a.sco". Only the
-            // build file and output are quoted, so the include values must not contain spaces.
+            // Example result: "src\a.sc" -include "defs.sch" -output "C:\p\bin\a.sco". Every
+            // path is quoted, so the include values may contain spaces.
             string result = string.Format("\"{0}\"{1} -output \"{2}\"", buildFile, GenerateCommandLine(), outputScoFile);
 
             return result;
@@ -330,7 +330,7 @@ namespace WelroVo.CompilerTask
             }
             if (this.IncludeFile != null)
             {
-                sb.AppendFormat(" -include {0}", this.IncludeFile);
+                sb.AppendFormat(" -include \"{0}\"", this.IncludeFile);
             }
             if (this.DebugParser)
             {
@@ -354,7 +354,7 @@ namespace WelroVo.CompilerTask
             }
             if (this.IncludeDirectories != null)
             {
-                sb.AppendFormat(" -ipath {0}", this.IncludeDirectories);
+                sb.AppendFormat(" -ipath \"{0}\"", this.IncludeDirectories);
             }
             return sb.ToString();
         }

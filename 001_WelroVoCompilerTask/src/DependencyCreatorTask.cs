@@ -120,7 +120,7 @@ namespace WelroVo.CompilerTask
                     if (UsingSelected)
                     {
                         // SelectedFiles is split on ';'. A null value throws, and any exception
-                        // makes the task return false without logging.
+                        // is logged and makes the task return false.
                         foreach (var selectedFile in SelectedFiles.Split(';'))
                         {
                             ExecuteForSource(selectedFile);
@@ -154,9 +154,10 @@ namespace WelroVo.CompilerTask
                 sw.Stop();
                 success = true;
             }
-            catch
+            catch (Exception e)
             {
-                // Failures are swallowed into false with nothing logged.
+                // A failure is logged as a build error and gives false.
+                Log.LogErrorFromException(e);
                 success = false;
             }
             return success;

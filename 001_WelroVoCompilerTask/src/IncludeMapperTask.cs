@@ -55,7 +55,7 @@ namespace WelroVo.CompilerTask
                 DependencyCreatorTask.Mapper = new Dictionary<string, string>();
 
                 // Directories are separated by ';'. Null or nonexistent entries throw, making the
-                // task return false without logging.
+                // task log the error and return false.
                 foreach (var dir in this.IncludeDirectories.Split(';'))
                 {
                     var includeFiles = System.IO.Directory.GetFiles(dir.Trim(), "*.sc?");
@@ -82,8 +82,9 @@ namespace WelroVo.CompilerTask
 
                 success = true;
             }
-            catch
+            catch (Exception e)
             {
+                Log.LogErrorFromException(e);
                 success = false;
             }
             return success;

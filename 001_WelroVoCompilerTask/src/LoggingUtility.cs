@@ -33,8 +33,9 @@ namespace WelroVo.CompilerTask
                     int index = -1;
                     string path = "";
                     // ".sch" is checked first because ".sc" is its prefix. Checking ".sc" first
-                    // would cut a header path one character short.
-                    if ((index = line.IndexOf(".sch")) >= 0)
+                    // would cut a header path one character short. It counts only where it is the
+                    // first ".sc", so a header named in the message does not cut a source path.
+                    if ((index = line.IndexOf(".sch")) >= 0 && index == line.IndexOf(".sc"))
                     {
                         path = line.Substring(0, index + 4);
                         line = line.Substring(index + 4);

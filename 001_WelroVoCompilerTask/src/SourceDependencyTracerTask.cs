@@ -113,6 +113,7 @@ namespace WelroVo.CompilerTask
                 // Step 2. Depth first traversal all "USING" statements in the header files to find the flat list
                 _created = new HashSet<string>();
                 _updateCache = new Dictionary<string, bool>();
+                _dependencies = new Dictionary<string, HashSet<string>>();
 
                 // For each source file.
                 foreach (var sourceFile in SourceFiles)
@@ -403,9 +404,8 @@ namespace WelroVo.CompilerTask
         }
 
         /// <summary>
-        /// This cache is static, so it outlives a single Execute and is shared by every instance in
-        /// the same process.
+        /// Made anew by each Execute, so a build never reads the include lists of an earlier one.
         /// </summary>
-        private static Dictionary<string, HashSet<string>> _dependencies = new Dictionary<string, HashSet<string>>();
+        private Dictionary<string, HashSet<string>> _dependencies;
     }
 }

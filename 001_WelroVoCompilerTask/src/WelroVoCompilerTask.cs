@@ -415,7 +415,6 @@ namespace WelroVo.CompilerTask
         private bool Compile(List<string> filenames)
         {
             bool successful = true;
-            _cancelled = false;
 
             // The shared option string is built once for all files.
             _commandLine = GenerateCommandLine();
@@ -513,7 +512,6 @@ namespace WelroVo.CompilerTask
             LoggingUtility loggingUtility = new LoggingUtility();
 
             bool successful = true;
-            _cancelled = false;
 
             _commandLine = GenerateCommandLine();
 
@@ -566,7 +564,7 @@ namespace WelroVo.CompilerTask
             }
             if (this.IncludeFile != null)
             {
-                sb.AppendFormat(" -include {0}", this.IncludeFile);
+                sb.AppendFormat(" -include \"{0}\"", this.IncludeFile);
             }
             if (this.DebugParser)
             {
@@ -590,7 +588,7 @@ namespace WelroVo.CompilerTask
             }
             if (this.IncludeDirectories != null)
             {
-                sb.AppendFormat(" -ipath {0}", this.IncludeDirectories);
+                sb.AppendFormat(" -ipath \"{0}\"", this.IncludeDirectories);
             }
             return sb.ToString();
         }

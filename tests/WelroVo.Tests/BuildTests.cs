@@ -230,6 +230,40 @@ namespace WelroVo.Tests
         }
 
         [Fact]
+        public void TracingAgainInTheSameProcessFollowsAnIncludeAddedSince()
+        {
+            var project = NewProject();
+            project.Write("include/extra.sch", "CONST_INT MORE 1\n");
+            SourceDependencyTracerTask NewTracer() => new SourceDependencyTracerTask
+            {
+                IncludeDirectories = project.Path_("include"),
+                SourceFiles = new[] { project.Path_("src/main.sc") },
+                OutputPath = project.Path_("obj"),
+            };
+            Directory.CreateDirectory(project.Path_("obj"));
+            Assert.True(NewTracer().Execute());
+
+            project.Write("include/game.sch", "USING \"extra.sch\"\n" + Header);
+            File.SetLastWriteTime(project.Path_("include/game.sch"), DateTime.Now.AddMinutes(1));
+            Assert.True(NewTracer().Execute());
+
+            Assert.True(File.Exists(project.Path_("obj/extra.d")));
+        }
+
+        [Fact]
+        public void IncludePathsWithSpacesReachTheCompilerWhole()
+        {
+            var project = NewProject("<IncludeFile>my defs/defs.sch</IncludeFile>");
+            var compiler = project.Path_("echo-args");
+            File.WriteAllText(compiler, "#!/bin/sh\nfor a in \"$@\"; do echo \"arg[$a]\"; done\n");
+            Process.Start("chmod", $"+x \"{compiler}\"").WaitForExit();
+
+            var output = project.Build($"-p:CompilerExecutable=\"{compiler}\"").output;
+
+            Assert.Contains("arg[my defs/defs.sch]", output);
+        }
+
+        [Fact]
         public void CompilerErrorLinesAreRead()
         {
             var utility = new LoggingUtility();
@@ -240,6 +274,10 @@ namespace WelroVo.Tests
             Assert.Equal("unknown name", header.Message);
 
             Assert.Equal("src/a.sc", utility.TryParseError("Error: src/a.sc(4) : x").FilePath);
+            var headerInMessage = utility.TryParseError("Error: src/a.sc(7) : cannot open game.sch");
+            Assert.Equal("src/a.sc", headerInMessage.FilePath);
+            Assert.Equal(7, headerInMessage.LineNumber);
+            Assert.Equal("cannot open game.sch", headerInMessage.Message);
             Assert.Equal(0, utility.TryParseError("Error: src/a.sc : no line").LineNumber);
             Assert.Null(utility.TryParseError("Error: src/a.sc(4) no colon"));
             Assert.Null(utility.TryParseError("Warning: src/a.sc(4) : x"));
