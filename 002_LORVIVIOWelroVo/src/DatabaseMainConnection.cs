@@ -45,31 +45,42 @@ namespace LORVIVIO.WelroVo {
 
                 _dbConnection.Open();
 
-                // Saved file is the project name with a .sqlite extension inside filePath.
-                _databaseFile            = Path.ChangeExtension(Path.Combine(filePath, projectName), ".sqlite");
-
-                String connectionString  = GetConnectionString();
-                Boolean needInit         = false;
-
-                if (File.Exists(_databaseFile))
+                try
                 {
-                    SQLiteConnection fileConnection = new SQLiteConnection(connectionString);
-                    fileConnection.Open();
-                    if (this.CheckVersion(fileConnection) == true)
+                    // Saved file is the project name with a .sqlite extension inside filePath.
+                    _databaseFile            = Path.ChangeExtension(Path.Combine(filePath, projectName), ".sqlite");
+
+                    String connectionString  = GetConnectionString();
+                    Boolean needInit         = false;
+
+                    if (File.Exists(_databaseFile))
                     {
-                        // Copies the whole file into memory; needInit true here means the schema
-                        // already exists and must not be created again.
-                        fileConnection.BackupDatabase(_dbConnection, "main", "main", -1, null, 0);
-                        needInit = true;
+                        using (SQLiteConnection fileConnection = new SQLiteConnection(connectionString))
+                        {
+                            fileConnection.Open();
+                            if (this.CheckVersion(fileConnection) == true)
+                            {
+                                // Copies the whole file into memory; needInit true here means the schema
+                                // already exists and must not be created again.
+                                fileConnection.BackupDatabase(_dbConnection, "main", "main", -1, null, 0);
+                                needInit = true;
+                            }
+                            fileConnection.Close();
+                        }
                     }
-                    fileConnection.Close();
-                }
 
-                // No file or a version mismatch: create empty tables, which are later saved over
-                // the old file.
-                if (!needInit)
+                    // No file or a version mismatch: create empty tables, which are later saved over
+                    // the old file.
+                    if (!needInit)
+                    {
+                        InitDatabase();
+                    }
+                }
+                catch
                 {
-                    InitDatabase();
+                    // A failed open leaves the connection closed, so the next Open starts afresh.
+                    _dbConnection.Close();
+                    throw;
                 }
 
                 _isOpen = true;
@@ -110,11 +121,13 @@ namespace LORVIVIO.WelroVo {
         private void SaveInternal()
         {
             String connectionString = GetConnectionString();
-            SQLiteConnection fileConnection = new SQLiteConnection(connectionString);
-            fileConnection.Open();
-            // Whole-database backup replaces the file's contents rather than merging.
-            _dbConnection.BackupDatabase(fileConnection, "main", "main", -1, null, 0);
-            fileConnection.Close();
+            using (SQLiteConnection fileConnection = new SQLiteConnection(connectionString))
+            {
+                fileConnection.Open();
+                // Whole-database backup replaces the file's contents rather than merging.
+                _dbConnection.BackupDatabase(fileConnection, "main", "main", -1, null, 0);
+                fileConnection.Close();
+            }
         }
 
         private String GetConnectionString()

@@ -155,6 +155,9 @@ namespace LORVIVIO.WelroVo {
                 }
             }
 
+            if (buffer == null)
+                return;
+
             // Navigate to the position
             IVsTextManager mgr =
                 Package.GetGlobalService(typeof(VsTextManagerClass))

@@ -175,6 +175,9 @@ namespace LORVIVIO.WelroVo
 		private void TextBuffer_Changed(object sender, TextContentChangedEventArgs e)
 		{
 			_dirty = true;
+			// The fence pairs with the one in TryParse: the flag written here and the one read
+			// there are seen in order, so either this edit restarts the timer or the parse does.
+			System.Threading.Thread.MemoryBarrier();
 			if(!_parsing)
 			{
 				_updateTimer.Stop();
@@ -199,6 +202,7 @@ namespace LORVIVIO.WelroVo
 
 				}
 				_parsing = false;
+				System.Threading.Thread.MemoryBarrier();
 				if(_dirty)
 					_updateTimer.Start();
 			}
@@ -1128,14 +1132,15 @@ namespace LORVIVIO.WelroVo
 				var ident = new IdentifierNode();
 				ident.Identifier = memberOf.Text;
 				// position minus col gives the buffer offset where the line starts; the token's
-				// column is added to it to get the identifier's span.
+				// start in the line is added to it to get the identifier's buffer position, while
+				// the span's columns stay within the line.
 				var startRow = position - col;
 				ident.Span = new SourceSpan();
 				ident.Span.TextSpan.iStartLine = line;
 				ident.Span.TextSpan.iEndLine = line;
-				ident.Span.TextSpan.iStartIndex = startRow + memberOf.Column;
+				ident.Span.TextSpan.iStartIndex = memberOf.Column;
 				ident.Span.TextSpan.iEndIndex = ident.Span.TextSpan.iStartIndex + memberOf.Text.Length;
-				ident.Span.Position = memberOf.StartIndex;
+				ident.Span.Position = startRow + memberOf.StartIndex;
 				ident.Scope = FindScopeAtPosition(position);
 
 				DeclarationContainer decContainer;
@@ -1148,9 +1153,9 @@ namespace LORVIVIO.WelroVo
 						{
 							foreach(var arg in node.MemberList)
 							{
-								// Dictionary.Add throws if the struct has two members with the
-								// same name.
-								list.Add(arg.Identifier, arg.Description);
+								// A member name given twice, as while it is being edited, keeps
+								// the last description.
+								list[arg.Identifier] = arg.Description;
 							}
 							return list;
 						}
@@ -1229,9 +1234,10 @@ namespace LORVIVIO.WelroVo
 						{
 							matchedDropDownMember = structDropDownType;
 							globalInScope = false;
-							// Entering a struct or enum discards any globals gathered so far, and
-							// globalInScope stops any more from being added.
+							// Entering a struct or enum discards any globals gathered so far, and any
+							// one selected among them, and globalInScope stops any more from being added.
 							members.Clear();
+							memberFound = false;
 							var structDec = (StructDeclarationNode)dec;
 							foreach(var member in structDec.MemberList)
 							{
@@ -1262,6 +1268,7 @@ namespace LORVIVIO.WelroVo
 							matchedDropDownMember = enumDropDownType;
 							globalInScope = false;
 							members.Clear();
+							memberFound = false;
 							var enumDec = (EnumDeclarationNode)dec;
 							foreach(var member in enumDec.Enumerants)
 							{

@@ -127,6 +127,8 @@ ENDSCRIPT
             Assert.Equal(new[] { fileName, "PLAYER_DATA", "WEAPON" }, Labels(inStruct.types));
             Assert.Equal("PLAYER_DATA", inStruct.type);
             Assert.Equal(new[] { "armour", "health", "speed" }, Labels(inStruct.members));
+            // The struct comes after globals: its own member is selected, not a global.
+            Assert.Equal("health", NavigationBar(header, "health").member);
 
             var inEnum = NavigationBar(header, "WEAPON_RIFLE");
             Assert.Equal("WEAPON", inEnum.type);
