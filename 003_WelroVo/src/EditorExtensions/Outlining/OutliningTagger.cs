@@ -68,7 +68,8 @@ namespace WelroVo.EditorExtensions.Outlining
             // The list reference is copied so a concurrent ReParse swapping _regions does not
             // change the list being enumerated.
             List<OutliningRegion> currentRegions = _regions;
-            ITextSnapshot snapshot = spans[0].Snapshot;
+            // The requested lines are taken in the snapshot the regions were parsed from.
+            ITextSnapshot snapshot = _snapshot;
 
             var span = new SnapshotSpan(spans[0].Start, spans[spans.Count - 1].End);
             span = span.TranslateTo(snapshot, SpanTrackingMode.EdgeExclusive);
@@ -227,7 +228,7 @@ namespace WelroVo.EditorExtensions.Outlining
                 // It's single line so check if it has a line break
                 if (block.Count == 1) {
                     // A lone comment token is folded only if its text spans more than one line.
-                    string[] split = block[0].Text.Split(new string[] { System.Environment.NewLine }, StringSplitOptions.None);
+                    string[] split = block[0].Text.Split(new string[] { "\r\n", "\n", "\r" }, StringSplitOptions.None);
 
                     if (split.Length == 1) {
                         continue;
