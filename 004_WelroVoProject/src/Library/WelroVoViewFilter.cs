@@ -133,6 +133,9 @@ namespace WelroVo.Project.Library
 
                     // Gets the path of this view's document from its cookie.
                     rdt.GetDocumentInfo(DocCookie(), out flags, out readLocks, out editLocks, out docPath, out hier, out itemid, out docData);
+                    // The document data comes with a reference of its own, which is not kept.
+                    if (docData != IntPtr.Zero)
+                        Marshal.Release(docData);
 
                     LibraryNode rootNode = new LibraryNode(docPath, LibraryNodeTypes.Package);
 
