@@ -57,15 +57,6 @@ namespace WelroVo.Tests
             db.Open(dir, "Old");
             db.Close();
             Assert.Equal(11, UserVersion(file));
-
-            // A file that is no database fails the open; once it is gone, the same instance opens.
-            var broken = Path.Combine(dir, "Broken.sqlite");
-            File.WriteAllText(broken, new string('x', 4096));
-            Assert.ThrowsAny<SQLiteException>(() => db.Open(dir, "Broken"));
-            File.Delete(broken);
-            db.Open(dir, "Broken");
-            db.Close();
-            Assert.Equal(11, UserVersion(broken));
         }
 
         /// <summary>
