@@ -20,7 +20,7 @@ namespace LORVIVIO.WelroVo {
         {
             // Shared-cache in-memory database: all work happens in memory and the file is only a
             // snapshot copied in and out.
-            String connectionString = String.Format("FullUri=file::memory:?cache=shared;Version=3;PRAGMA journal_mode=WAL;");
+            String connectionString = "FullUri=file::memory:?cache=shared;Version=3;PRAGMA journal_mode=WAL;";
             _dbConnection           = new SQLiteConnection(connectionString);
             _dbLock                 = new Object();
             _isOpen                 = false;
@@ -51,19 +51,19 @@ namespace LORVIVIO.WelroVo {
                     _databaseFile            = Path.ChangeExtension(Path.Combine(filePath, projectName), ".sqlite");
 
                     String connectionString  = GetConnectionString();
-                    Boolean needInit         = false;
+                    Boolean snapshotLoaded   = false;
 
                     if (File.Exists(_databaseFile))
                     {
                         using (SQLiteConnection fileConnection = new SQLiteConnection(connectionString))
                         {
                             fileConnection.Open();
-                            if (this.CheckVersion(fileConnection) == true)
+                            if (this.CheckVersion(fileConnection))
                             {
-                                // Copies the whole file into memory; needInit true here means the schema
-                                // already exists and must not be created again.
+                                // Copies the whole file into memory, schema included, so it must not be
+                                // created again.
                                 fileConnection.BackupDatabase(_dbConnection, "main", "main", -1, null, 0);
-                                needInit = true;
+                                snapshotLoaded = true;
                             }
                             fileConnection.Close();
                         }
@@ -71,7 +71,7 @@ namespace LORVIVIO.WelroVo {
 
                     // No file or a version mismatch: create empty tables, which are later saved over
                     // the old file.
-                    if (!needInit)
+                    if (!snapshotLoaded)
                     {
                         InitDatabase();
                     }
@@ -141,64 +141,64 @@ namespace LORVIVIO.WelroVo {
             {
                 // Settings tune the in-memory database for speed; synchronous off is acceptable
                 // since the file copy is made separately.
-                pragmaCmd.CommandText = String.Format("PRAGMA cache_size = 200000");
+                pragmaCmd.CommandText = "PRAGMA cache_size = 200000";
                 pragmaCmd.ExecuteNonQuery();
 
-                pragmaCmd.CommandText = String.Format("PRAGMA synchronous=OFF");
+                pragmaCmd.CommandText = "PRAGMA synchronous=OFF";
                 pragmaCmd.ExecuteNonQuery();
 
-                pragmaCmd.CommandText = String.Format("PRAGMA count_changes=OFF");
+                pragmaCmd.CommandText = "PRAGMA count_changes=OFF";
                 pragmaCmd.ExecuteNonQuery();
             }
 
             using (SQLiteTransaction transaction = _dbConnection.BeginTransaction())
             {
-                using (SQLiteCommand dropCommand = new SQLiteCommand(_dbConnection))
+                using (SQLiteCommand createCommand = new SQLiteCommand(_dbConnection))
                 {
                     // Set inside the same transaction as the tables, so the version only marks a
                     // schema that was created.
-                    dropCommand.CommandText = String.Format("PRAGMA user_version = {0}", _databaseVersion);
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.CommandText = String.Format("PRAGMA user_version = {0}", _databaseVersion);
+                    createCommand.ExecuteNonQuery();
 
-                    dropCommand.CommandText = @"CREATE TABLE declarations (file INTEGER, typeName TEXT, identifier TEXT, native INTEGER, description TEXT, 
+                    createCommand.CommandText = @"CREATE TABLE declarations (file INTEGER, typeName TEXT, identifier TEXT, native INTEGER, description TEXT, 
                                             startLine INTEGER, startIndex INTEGER, endLine INTEGER, endIndex INTEGER, declarationType INTEGER)";
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.ExecuteNonQuery();
 
-                    dropCommand.CommandText = @"CREATE TABLE parameters(type TEXT, identifier TEXT, paramIndex INTEGER, functionId INTEGER)";
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.CommandText = @"CREATE TABLE parameters(type TEXT, identifier TEXT, paramIndex INTEGER, functionId INTEGER)";
+                    createCommand.ExecuteNonQuery();
 
-                    dropCommand.CommandText = @"CREATE TABLE identifiers (file INTEGER, identifier TEXT,
+                    createCommand.CommandText = @"CREATE TABLE identifiers (file INTEGER, identifier TEXT,
                                             startLine INTEGER, startIndex INTEGER, endLine INTEGER, endIndex INTEGER)";
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.ExecuteNonQuery();
 
-                    dropCommand.CommandText = @"CREATE TABLE structMembers (file INTEGER, structName TEXT, structMemberName TEXT, typeName TEXT, description TEXT,
+                    createCommand.CommandText = @"CREATE TABLE structMembers (file INTEGER, structName TEXT, structMemberName TEXT, typeName TEXT, description TEXT,
                                             startLine INTEGER, startIndex INTEGER, endLine INTEGER, endIndex INTEGER)";
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.ExecuteNonQuery();
 
-                    dropCommand.CommandText = "CREATE TABLE files (fileIndex INTEGER UNIQUE, file TEXT, modified DATETIME)";
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.CommandText = "CREATE TABLE files (fileIndex INTEGER UNIQUE, file TEXT, modified DATETIME)";
+                    createCommand.ExecuteNonQuery();
 
-                    dropCommand.CommandText = "CREATE TABLE fileUsing (file INTEGER, usingFile INTEGER)";
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.CommandText = "CREATE TABLE fileUsing (file INTEGER, usingFile INTEGER)";
+                    createCommand.ExecuteNonQuery();
 
-                    dropCommand.CommandText = "CREATE TABLE metaData (tableName TEXT UNIQUE, lastInserted INTEGER)";
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.CommandText = "CREATE TABLE metaData (tableName TEXT UNIQUE, lastInserted INTEGER)";
+                    createCommand.ExecuteNonQuery();
 
                     // Removing a declaration also removes its parameters, which reference it
                     // through functionId = rowid.
-                    dropCommand.CommandText = @"CREATE TRIGGER deletedDeclaration AFTER DELETE ON declarations
+                    createCommand.CommandText = @"CREATE TRIGGER deletedDeclaration AFTER DELETE ON declarations
                                             BEGIN
                                                 DELETE from parameters WHERE functionId = old.rowid;
                                             END;";
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.ExecuteNonQuery();
 
                     // Records the rowid of the latest declaration so inserted parameters can be
                     // linked through metaData.
-                    dropCommand.CommandText = @"CREATE TRIGGER insertedDeclaration AFTER INSERT ON declarations
+                    createCommand.CommandText = @"CREATE TRIGGER insertedDeclaration AFTER INSERT ON declarations
                                             BEGIN
                                                 INSERT OR REPLACE INTO metaData (tableName, lastInserted) VALUES('declarations', (SELECT last_insert_rowid()));
                                             END;";
-                    dropCommand.ExecuteNonQuery();
+                    createCommand.ExecuteNonQuery();
                 }
 
                 transaction.Commit();

@@ -48,7 +48,7 @@ namespace LORVIVIO.WelroVo {
             {
                 try
                 {
-                    ErrorTask _currentTask = new ErrorTask()
+                    ErrorTask errorTask = new ErrorTask()
                     {
                         ErrorCategory = TaskErrorCategory.Error,
                         Category      = TaskCategory.BuildCompile,
@@ -60,7 +60,7 @@ namespace LORVIVIO.WelroVo {
 
                     // Navigation reads the task's own stored Document, Line and Column, not this
                     // view's state.
-                    _currentTask.Navigate += (sender, e) =>
+                    errorTask.Navigate += (sender, e) =>
                     {
                         TaskListItem task = sender as TaskListItem;
                         if (task == null)
@@ -79,7 +79,7 @@ namespace LORVIVIO.WelroVo {
                     ITrackingSpan tracking = _textView.TextBuffer.CurrentSnapshot.CreateTrackingSpan(position, length, SpanTrackingMode.EdgeInclusive);
                     _errorTagger.CreateTagSpan(tracking, new ErrorTag("Parse error:", message));
 
-                    _provider.Tasks.Add(_currentTask);
+                    _provider.Tasks.Add(errorTask);
                     _provider.Show();
                 }
                 catch (Exception)

@@ -34,7 +34,7 @@ namespace LORVIVIO.WelroVo
 		private IWelroVoSource _welroVoSource;
 		private Dictionary<string, WelroVoTokenColor> _colorCache;
 		private string _filePath;
-		private bool _initalized;
+		private bool _initialized;
 
 		public bool IsHeader
 		{
@@ -70,7 +70,7 @@ namespace LORVIVIO.WelroVo
 
 		public bool Initialized
 		{
-			get { return _initalized; }
+			get { return _initialized; }
 		}
 
 		public string FilePath
@@ -129,7 +129,7 @@ namespace LORVIVIO.WelroVo
 				TryParse();
 			};
 
-			_initalized = false;
+			_initialized = false;
 			_parsing = false;
 			_dirty = false;
 
@@ -220,7 +220,7 @@ namespace LORVIVIO.WelroVo
 		private void Parse(bool saveTree)
 		{
 			// Marked initialised as soon as a parse begins, even if it later throws.
-			_initalized = true;
+			_initialized = true;
 			var sw = new Stopwatch();
 			sw.Start();
 			var watchText = new System.Collections.Generic.List<string>();
@@ -516,20 +516,20 @@ namespace LORVIVIO.WelroVo
 				{
 					if(ident.Identifier == identifierNode.Identifier)
 					{
-						var occurence = new IdentifierContainer(file.FilePath, identifierNode.Identifier, ident.Span.TextSpan);
+						var occurrence = new IdentifierContainer(file.FilePath, identifierNode.Identifier, ident.Span.TextSpan);
 
 						// An occurrence is shown as the declaration only when its span and its
 						// file both match the declaration; every other match gets the reference
 						// icon.
 						if(Equal(ident.Span.TextSpan, declaration.Span) && file.FilePath == declarationFile.FilePath)
 						{
-							occurence.Icon = Utils.DeclarationTypeToIconImageIndex(declaration.Type);
+							occurrence.Icon = Utils.DeclarationTypeToIconImageIndex(declaration.Type);
 						}
 						else
 						{
-							occurence.Icon = Utils.IconImageIndex.Reference;
+							occurrence.Icon = Utils.IconImageIndex.Reference;
 						}
-						result.Add(occurence);
+						result.Add(occurrence);
 					}
 				}
 			}
@@ -556,8 +556,8 @@ namespace LORVIVIO.WelroVo
 			{
 				if(ident.Identifier == identifierName)
 				{
-					var occurence = new IdentifierContainer(this.FilePath, identifierName, ident.Span.TextSpan);
-					result.Add(occurence);
+					var occurrence = new IdentifierContainer(this.FilePath, identifierName, ident.Span.TextSpan);
+					result.Add(occurrence);
 				}
 			}
 
@@ -612,12 +612,12 @@ namespace LORVIVIO.WelroVo
 
 			// On an include line this sets filePath to the included file but still returns false;
 			// the match is made with the line/col form of InRange.
-			foreach(var node2 in _rootScope.UsingNodes)
+			foreach(var usingNode in _rootScope.UsingNodes)
 			{
-				var result = Utils.InRange(node2.Span, line, col);
+				var result = Utils.InRange(usingNode.Span, line, col);
 				if(result == 0)
 				{
-					filePath = node2.SourceFile.FilePath;
+					filePath = usingNode.SourceFile.FilePath;
 				}
 			}
 
@@ -682,20 +682,20 @@ namespace LORVIVIO.WelroVo
 			node = tokens[index];
 			if(node.Text == ".")
 			{
-				bool index_ = false;
+				bool inIndexGroup = false;
 				while(0 <= --index)
 				{
 					node = tokens[index];
-					if(index_)
+					if(inIndexGroup)
 					{
 						if(node.Text == "[")
-							index_ = false;
+							inIndexGroup = false;
 						continue;
 					}
 
 					if(node.Text == "]")
 					{
-						index_ = true;
+						inIndexGroup = true;
 						continue;
 					}
 
@@ -824,10 +824,10 @@ namespace LORVIVIO.WelroVo
 		/// </summary>
 		private bool FindDeclaration(IdentifierNode identifier, out DeclarationContainer declaration)
 		{
-			IdentifierNode memberExpession;
-			if(IsMember(identifier, out memberExpession))
+			IdentifierNode memberOf;
+			if(IsMember(identifier, out memberOf))
 			{
-				return FindMemberDeclaration(identifier, memberExpession, out declaration);
+				return FindMemberDeclaration(identifier, memberOf, out declaration);
 			}
 			else
 			{
@@ -1134,13 +1134,13 @@ namespace LORVIVIO.WelroVo
 				// position minus col gives the buffer offset where the line starts; the token's
 				// start in the line is added to it to get the identifier's buffer position, while
 				// the span's columns stay within the line.
-				var startRow = position - col;
+				var lineStart = position - col;
 				ident.Span = new SourceSpan();
 				ident.Span.TextSpan.iStartLine = line;
 				ident.Span.TextSpan.iEndLine = line;
 				ident.Span.TextSpan.iStartIndex = memberOf.Column;
 				ident.Span.TextSpan.iEndIndex = ident.Span.TextSpan.iStartIndex + memberOf.Text.Length;
-				ident.Span.Position = startRow + memberOf.StartIndex;
+				ident.Span.Position = lineStart + memberOf.StartIndex;
 				ident.Scope = FindScopeAtPosition(position);
 
 				DeclarationContainer decContainer;
@@ -1227,7 +1227,7 @@ namespace LORVIVIO.WelroVo
 				{
 					if(dec.Type == DeclarationType.STRUCT)
 					{
-						var structDropDownType = new Microsoft.VisualStudio.Package.DropDownMember(dec.NavigationBarText, dec.Span.TextSpan, 108, DROPDOWNFONTATTR.FONTATTR_PLAIN);
+						var structDropDownType = new Microsoft.VisualStudio.Package.DropDownMember(dec.NavigationBarText, dec.Span.TextSpan, (int)Utils.IconImageIndex.Struct, DROPDOWNFONTATTR.FONTATTR_PLAIN);
 						types.Add(structDropDownType);
 
 						if(Utils.InRange(dec.OuterSpan, position) == 0)
@@ -1241,7 +1241,7 @@ namespace LORVIVIO.WelroVo
 							var structDec = (StructDeclarationNode)dec;
 							foreach(var member in structDec.MemberList)
 							{
-								var memberDropDownType = new Microsoft.VisualStudio.Package.DropDownMember(member.NavigationBarText, member.Span.TextSpan, 138, DROPDOWNFONTATTR.FONTATTR_PLAIN);
+								var memberDropDownType = new Microsoft.VisualStudio.Package.DropDownMember(member.NavigationBarText, member.Span.TextSpan, (int)Utils.IconImageIndex.Variable, DROPDOWNFONTATTR.FONTATTR_PLAIN);
 								members.Add(memberDropDownType);
 
 								if(!memberFound)
@@ -1260,7 +1260,7 @@ namespace LORVIVIO.WelroVo
 					}
 					else if(dec.Type == DeclarationType.ENUM)
 					{
-						var enumDropDownType = new Microsoft.VisualStudio.Package.DropDownMember(dec.NavigationBarText, dec.Span.TextSpan, 18, DROPDOWNFONTATTR.FONTATTR_PLAIN);
+						var enumDropDownType = new Microsoft.VisualStudio.Package.DropDownMember(dec.NavigationBarText, dec.Span.TextSpan, (int)Utils.IconImageIndex.Enum, DROPDOWNFONTATTR.FONTATTR_PLAIN);
 						types.Add(enumDropDownType);
 
 						if(Utils.InRange(dec.OuterSpan, position) == 0)
@@ -1272,7 +1272,7 @@ namespace LORVIVIO.WelroVo
 							var enumDec = (EnumDeclarationNode)dec;
 							foreach(var member in enumDec.Enumerants)
 							{
-								var memberDropDownType = new Microsoft.VisualStudio.Package.DropDownMember(member.NavigationBarText, member.Span.TextSpan, 24, DROPDOWNFONTATTR.FONTATTR_PLAIN);
+								var memberDropDownType = new Microsoft.VisualStudio.Package.DropDownMember(member.NavigationBarText, member.Span.TextSpan, (int)Utils.IconImageIndex.EnumMember, DROPDOWNFONTATTR.FONTATTR_PLAIN);
 								members.Add(memberDropDownType);
 
 								if(!memberFound)

@@ -28,7 +28,7 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
             IParseTree tree = parser.program();
 
             // Errors are only logged; the possibly partial tree is still returned.
-            if (errorListener.HasErrors == true)
+            if (errorListener.HasErrors)
             {
                 OutputHelper.PrintOutputLine(string.Format("{0} had {1} errors", filePath, errorListener.NumErrors));
             }
@@ -36,13 +36,13 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
             return tree;
         }
 
-        public static LORVIVIO.WelroVo.Antlr4Parser.Scope GetScopeTree(string filePath, string text)
+        public static Scope GetScopeTree(string filePath, string text)
         {
             if (string.IsNullOrEmpty(text))
             {
                 // Empty text gives an empty root scope rather than null, so callers can always
                 // walk the result.
-                return new LORVIVIO.WelroVo.Antlr4Parser.Scope(ScopeType.ROOT);
+                return new Scope(ScopeType.ROOT);
             }
 
             NoCaseInputStream inputStream = new NoCaseInputStream(text);

@@ -84,8 +84,7 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
         /// </summary>
         public IEnumerable<DeclarationNode> GetDeclarationNodes(DeclarationType type)
         {
-            var retVal = this.Declarations.Where(dec => (dec.Type == type));
-            return retVal;
+            return this.Declarations.Where(dec => dec.Type == type);
         }
 
         public IEnumerable<StructDeclarationNode> GetStructDeclarations()

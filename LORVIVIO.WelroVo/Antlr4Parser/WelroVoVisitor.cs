@@ -176,10 +176,10 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
             }
             else
             {
-                var optFormalOfVarargsList = context.optFormalOrVarargsList();
-                if (optFormalOfVarargsList != null)
+                var optFormalOrVarargsList = context.optFormalOrVarargsList();
+                if (optFormalOrVarargsList != null)
                 {
-                    GetParameters(optFormalOfVarargsList, funcDeclaration.ParameterList);
+                    GetParameters(optFormalOrVarargsList, funcDeclaration.ParameterList);
                 }
             }
 
@@ -213,8 +213,8 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
                 funcDeclaration.IsNative = true;
             }
 
-            var debugFunc = context.debugProc();
-            if (debugFunc == null)
+            var debugProc = context.debugProc();
+            if (debugProc == null)
             {
                 return true;
             }
@@ -236,10 +236,10 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
             }
             else
             {
-                var optFormalOfVarargsList = context.optFormalOrVarargsList();
-                if (optFormalOfVarargsList != null)
+                var optFormalOrVarargsList = context.optFormalOrVarargsList();
+                if (optFormalOrVarargsList != null)
                 {
-                    GetParameters(optFormalOfVarargsList, funcDeclaration.ParameterList);
+                    GetParameters(optFormalOrVarargsList, funcDeclaration.ParameterList);
                 }
             }
 
@@ -425,7 +425,7 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
         {
             // The type name is kept across members. A member without its own VAR_REF reuses the
             // previous member's type.
-            string varName = "";
+            string typeName = "";
             int i = 0;
             while (true)
             {
@@ -439,7 +439,7 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
                 var varTypeNode = structMemberContext.VAR_REF();
                 if (varTypeNode != null)
                 {
-                    varName = varTypeNode.Symbol.Text;
+                    typeName = varTypeNode.Symbol.Text;
                 }
 
                 var svarDeclList = structMemberContext.svarDeclList();
@@ -454,7 +454,7 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
                     ++j;
 
                     StructMemberDeclarationNode structMember = new StructMemberDeclarationNode();
-                    structMember.TypeName = varName;
+                    structMember.TypeName = typeName;
 
                     var varNode = svarDecl.VAR_REF();
                     if (varNode != null)
@@ -553,7 +553,7 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
             {
                 // The first VAR_REF is the type shared by every variable in the list. One
                 // declaration node is made per entry in gvarDeclList.
-                string varName = context.VAR_REF(0).Symbol.Text;
+                string typeName = context.VAR_REF(0).Symbol.Text;
                 var gvarDeclList = context.gvarDeclList();
 
                 int i = 0;
@@ -568,7 +568,7 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
 
                     var varRefNode = gvarDecl.VAR_REF();
                     var varDec = new VariableDeclarationNode();
-                    varDec.TypeName = varName;
+                    varDec.TypeName = typeName;
                     varDec.Identifier = varRefNode.Symbol.Text;
                     varDec.Span = ToSourceSpan(varRefNode);
                     currentScope.AddDeclaration(varDec);
@@ -589,13 +589,13 @@ namespace LORVIVIO.WelroVo.Antlr4Parser
             enumDeclaration.Span = ToSourceSpan(enumIdentifier);
             enumDeclaration.OuterSpan = ToSourceSpan(context);
             
-            var enumeratorList = context.enumerantList();
-            if (enumeratorList != null)
+            var enumerantList = context.enumerantList();
+            if (enumerantList != null)
             {
                 int i = 0;
                 while (true)
                 {
-                    var enumerant = enumeratorList.enumerant(i);
+                    var enumerant = enumerantList.enumerant(i);
                     if (enumerant == null)
                     {
                         break;
