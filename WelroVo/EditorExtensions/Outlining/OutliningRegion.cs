@@ -105,10 +105,8 @@ namespace WelroVo.EditorExtensions.Outlining
                     }
                     
                     if (foundMatchingToken) {
-                        // The added term is always zero, so the end point is the first character
-                        // of the end keyword.
-                        int index = token.StartIndex + (token.StopIndex - token.StopIndex);
-                        currentRegion.EndPoint = new SnapshotPoint(snapshot, index);
+                        // The end point is the first character of the end keyword.
+                        currentRegion.EndPoint = new SnapshotPoint(snapshot, token.StartIndex);
                     }
 
                     // Returning here unwinds one recursion level so parsing resumes in the caller,

@@ -117,27 +117,27 @@ namespace WelroVo.EditorExtensions.Outlining
                 var inputStream = new NoCaseInputStream(snapshot.GetText());
                 var tokenSource = new WelroVoLineScanner(inputStream);
 
-                var tokens = tokenSource.NextToken();
+                var token = tokenSource.NextToken();
                 List<IToken> noCommentsTokens = new List<IToken>();
                 List<List<IToken>> commentBlocks = new List<List<IToken>>();
 
                 List<IToken> commentTokens = null;
 
-                while (tokens != null && tokens.Type != WelroVoLineScanner.Eof)
+                while (token != null && token.Type != WelroVoLineScanner.Eof)
                 {
-                    switch (tokens.Type)
+                    switch (token.Type)
                     {
                         // A single token comment becomes its own block and ends any run of line
                         // comments.
                         case WelroVoLineScanner.MultiLineComment:
-                            List<IToken> threeSlashToken = new List<IToken>();
-                            threeSlashToken.Add(tokens);
-                            commentBlocks.Add(threeSlashToken);
+                            List<IToken> multiLineComment = new List<IToken>();
+                            multiLineComment.Add(token);
+                            commentBlocks.Add(multiLineComment);
                             commentTokens = null;
                             break;
                         case WelroVoLineScanner.MultiLineCommentBegin:
                             List<IToken> multiLineCommentToken = new List<IToken>();
-                            multiLineCommentToken.Add(tokens);
+                            multiLineCommentToken.Add(token);
                             IToken endToken;
 
                             // Collects tokens up to the closing token or end of file, so an
@@ -159,16 +159,16 @@ namespace WelroVo.EditorExtensions.Outlining
                                 commentBlocks.Add(commentTokens);
                             }
 
-                            commentTokens.Add(tokens);
+                            commentTokens.Add(token);
                             break;
                         default:
                             commentTokens = null;
                             // Adds the token to the stream
-                            noCommentsTokens.Add(tokens);
+                            noCommentsTokens.Add(token);
                             break;
                     }
 
-                    tokens = tokenSource.NextToken();
+                    token = tokenSource.NextToken();
                 }
 
                 FindHiddenRegions(commentBlocks, noCommentsTokens, newRegions, snapshot);
@@ -189,11 +189,8 @@ namespace WelroVo.EditorExtensions.Outlining
                 int changeEnd = -1;
 
                 if (removed.Count > 0) {
-                    Span span = removed[0];
-                    changeStart = span.Start;
-
-                    var span2 = removed[removed.Count - 1];
-                    changeEnd = span2.End;
+                    changeStart = removed[0].Start;
+                    changeEnd = removed[removed.Count - 1].End;
                 }
 
                 if (newSpans.Count > 0) {
