@@ -25,7 +25,7 @@ namespace WelroVo.Project
         /// language service must provide a colorable item at this index.
         /// </summary>
         private const int specialKeywordColor = 8;
-        private string _source, _fileaPath;
+        private string _source, _filePath;
 
         /// <summary>
         /// A single line parsely, only containing infos about the beginning of tooltips
@@ -42,7 +42,7 @@ namespace WelroVo.Project
         /// <param name="filePath">Path to the file that contains the source code for the desired tokenization</param>
         public WelroVoScanner(string filePath)
         {
-            _fileaPath = filePath;
+            _filePath = filePath;
             LastLine = new List<StartStateContainer>();
         }
 
@@ -316,7 +316,7 @@ namespace WelroVo.Project
             // Substring throws if offset is past the end of source.
             _source = source.Substring(offset);
 
-            if (!string.IsNullOrEmpty((_source)))
+            if (!string.IsNullOrEmpty(_source))
             {
                 NoCaseInputStream input = new NoCaseInputStream(_source);
                 _lexer = new WelroVoLineScanner(input);

@@ -11,11 +11,11 @@ namespace WelroVo.Project.Library
         private IVsTextLines _buffer;
         private string _filePath;
         private WelroVoScanner _scanner;
-        private WelroVoLibraryManager _langaugeService;
+        private WelroVoLibraryManager _languageService;
 
         public WelroVoColorizer(WelroVoLibraryManager svc, IVsTextLines buffer, IScanner scanner) : base(svc, buffer, scanner)
         {
-            _langaugeService = svc;
+            _languageService = svc;
             _buffer = buffer;
             _filePath = FilePathUtilities.GetFilePath(buffer);
             // Stays null if the scanner is of another type, and ColorizeLine then returns state
@@ -41,8 +41,8 @@ namespace WelroVo.Project.Library
                         
                         TokenInfo currentInfo = new TokenInfo();
 
-                        string mask;
-                        while (_scanner.ScanTokenAndProvideInfoAboutIt(currentInfo, ref state, out mask))
+                        string tokenText;
+                        while (_scanner.ScanTokenAndProvideInfoAboutIt(currentInfo, ref state, out tokenText))
                         {
                             uint tokenColor = (uint)currentInfo.Color;
 
@@ -50,7 +50,7 @@ namespace WelroVo.Project.Library
                             // keep the scanner's colour.
                             if (currentInfo.Color == TokenColor.Identifier)
                             {
-                                tokenColor = (uint)_langaugeService.Project.GetTokenColor(this._filePath, lineStart + currentInfo.StartIndex, mask);
+                                tokenColor = (uint)_languageService.Project.GetTokenColor(this._filePath, lineStart + currentInfo.StartIndex, tokenText);
                             }
 
                             // EndIndex is inclusive, hence <=.

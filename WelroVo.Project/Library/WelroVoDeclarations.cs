@@ -43,7 +43,7 @@ namespace WelroVo.Project.Library
         {
  	        // An out-of-range index gives an empty description. The name and display text getters
  	        // give null instead, and the glyph getter gives -1.
- 	        string description = ""; ;
+ 	        string description = "";
             if ((index >= 0) && (index < declarations.Count))
             {
                 description = declarations[index].Description;

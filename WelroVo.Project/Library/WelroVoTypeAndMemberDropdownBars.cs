@@ -14,7 +14,7 @@ namespace WelroVo.Project.Library
         /// Kept as the concrete type so its Project can be reached. The same object is passed to
         /// the base as the language service.
         /// </summary>
-        private WelroVoLibraryManager welroVoLanguageSerivice;
+        private WelroVoLibraryManager welroVoLanguageService;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="TypeAndMemberDropdownBars"/> class.
@@ -23,7 +23,7 @@ namespace WelroVo.Project.Library
         public WelroVoTypeAndMemberDropdownBars(WelroVoLibraryManager languageService)
             : base(languageService)
         {
-            welroVoLanguageSerivice = languageService;
+            welroVoLanguageService = languageService;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace WelroVo.Project.Library
                 dropDownMembers.Clear();
 
                 // The project also chooses which entries are preselected.
-                welroVoLanguageSerivice.Project.GetDropDownTypesAndMembers(fileName, dropDownTypes, dropDownMembers, pos, line, ref selectedType, ref selectedMember);
+                welroVoLanguageService.Project.GetDropDownTypesAndMembers(fileName, dropDownTypes, dropDownMembers, pos, line, ref selectedType, ref selectedMember);
 
                 return true;
             }

@@ -63,7 +63,7 @@ namespace WelroVo.Project.Library
         protected override int QueryCommandStatus(ref Guid guidCmdGroup, uint nCmdId)
         {
             if (guidCmdGroup == VSConstants.GUID_VSStandardCommandSet97 &&
-                    (int)nCmdId == (uint)VSConstants.VSStd97CmdID.FindReferences)
+                    nCmdId == (uint)VSConstants.VSStd97CmdID.FindReferences)
             {
                 // our custom command
                 QueryStatusResult result = QueryStatusResult.INVISIBLE;
@@ -109,7 +109,7 @@ namespace WelroVo.Project.Library
         public override bool HandlePreExec(ref Guid guidCmdGroup, uint nCmdId, uint nCmdexecopt, IntPtr pvaIn, IntPtr pvaOut)
         {
             if (guidCmdGroup == VSConstants.GUID_VSStandardCommandSet97 &&
-                (int)nCmdId == (uint)VSConstants.VSStd97CmdID.FindReferences)
+                nCmdId == (uint)VSConstants.VSStd97CmdID.FindReferences)
             {
                 IVsSolution solution = (IVsSolution)provider.GetService(typeof(SVsSolution));
 
@@ -162,7 +162,7 @@ namespace WelroVo.Project.Library
                 };
 
                 // Special command, call DoSearch
-                IVsFindSymbolExtensions.DoSearch(findSymbol, new Guid("{A5A527EA-CF0A-4ABF-B501-EAFE6B3BA5C6}"), searchCriteria);
+                IVsFindSymbolExtensions.DoSearch(findSymbol, new Guid(SymbolScopeGuids80.All), searchCriteria);
 
                 // Returning true marks the command as handled, so the base does not run it as
                 // well.
