@@ -54,13 +54,13 @@ namespace WelroVo.CompilerTask
                     index = line.IndexOf(")");
                     // If there is no ")", index is -1 and the section is empty, so the line number
                     // stays 0.
-                    string lineNumbersection = line.Substring(0, index + 1);
-                    lineNumbersection = lineNumbersection.Replace("(", "");
-                    lineNumbersection = lineNumbersection.Replace(")", "");
+                    string lineNumberSection = line.Substring(0, index + 1);
+                    lineNumberSection = lineNumberSection.Replace("(", "");
+                    lineNumberSection = lineNumberSection.Replace(")", "");
                     int lineNumber = 0;
                     // A line number that cannot be parsed falls back to 0 and does not reject the
                     // error.
-                    int.TryParse(lineNumbersection, out lineNumber);
+                    int.TryParse(lineNumberSection, out lineNumber);
 
                     line = line.Substring(index + 1);
                     // Only the first colon after the line number is removed. Without a colon the

@@ -167,10 +167,10 @@ namespace WelroVo.CompilerTask
             }
 
             // Check for if the dependency file doesn't exist
-            string fileOfNeedsRecalculation = Path.Combine(OutputPath, Path.GetFileName(filename));
-            fileOfNeedsRecalculation = Path.ChangeExtension(fileOfNeedsRecalculation, ".sd");
-            fileOfNeedsRecalculation = fileOfNeedsRecalculation.ToLower();
-            FileInfo dependencyFile = new FileInfo(fileOfNeedsRecalculation);
+            string dependencyFilePath = Path.Combine(OutputPath, Path.GetFileName(filename));
+            dependencyFilePath = Path.ChangeExtension(dependencyFilePath, ".sd");
+            dependencyFilePath = dependencyFilePath.ToLower();
+            FileInfo dependencyFile = new FileInfo(dependencyFilePath);
             // When the ".sd" file is missing, or is older than the source, the list is rebuilt and
             // written. Both flags are set, so the return value below is then false.
             if (!dependencyFile.Exists)
@@ -222,7 +222,7 @@ namespace WelroVo.CompilerTask
             HashSet<string> readFiles = new HashSet<string>();
             // Headers are always walked, even when the source is already marked for recompilation,
             // so that stale header ".d" files get rewritten.
-            bool dependenciesModified = GetDependenciesFromCache(fileOfNeedsRecalculation, readFiles);
+            bool dependenciesModified = GetDependenciesFromCache(dependencyFilePath, readFiles);
             // This is true only when the ".sd" file was current but some header in the chain
             // changed.
             return (dependencyNeedsRecalculation || dependenciesModified) && !sourceNeedsRecompilation;
