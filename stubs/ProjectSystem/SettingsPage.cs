@@ -27,7 +27,7 @@ namespace Microsoft.VisualStudio.Project
             {
                 _isDirty = value;
                 if (_site != null)
-                    _site.OnStatusChange(value ? 1u : 4u); // PROPPAGESTATUS_DIRTY, PROPPAGESTATUS_CLEAN
+                    _site.OnStatusChange((uint)(value ? PROPPAGESTATUS.PROPPAGESTATUS_DIRTY : PROPPAGESTATUS.PROPPAGESTATUS_CLEAN));
             }
         }
 
